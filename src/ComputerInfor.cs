@@ -67,6 +67,7 @@ namespace quameVik.CoreFoundation
             diskFileSystem = Module1.yw(intPtr);
             memoryChip = Module1.yz(intPtr);
             bios = Module1.yy(intPtr);
+            Module1.ReadDisks(intPtr, diskSerial, diskType);
             System.DateTime now = System.DateTime.Now;
             Module1.zx(intPtr, "End to get:", now.ToString("yyyy-MM-dd HH:mm:ss"));
             Module1.zu(intPtr);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -26,6 +27,7 @@ namespace quameVik.CoreFoundation
     {
         private const string dmi = "/sys/class/dmi/id/";
 
+        [ThreadStatic]
         private static CMachineManager* instance;
 
         public static CMachineManager* yp()
@@ -40,16 +42,12 @@ namespace quameVik.CoreFoundation
         public static void yq()
         {
             Hold(ref instance->logFile, null);
-            Hold(ref instance->adapter, null);
             NativeMemory.Free(instance);
             instance = null;
         }
 
         public static void zv(CMachineManager* m, string log_file_name) => Hold(ref m->logFile, log_file_name);
 
-        /// <summary>
-        /// Appends "text time" to the log file; a missing folder throws.
-        /// </summary>
         public static void zx(CMachineManager* m, string text, string time)
         {
             File.AppendAllText(Held<string>(m->logFile), text + " " + time + Environment.NewLine);
@@ -105,13 +103,23 @@ namespace quameVik.CoreFoundation
         public static string yy(CMachineManager* m) => (Read(dmi + "bios_vendor") + " " + Read(dmi + "bios_version")).Trim();
 
         /// <summary>
+        /// Adds each disk's serial and its type, SSD or HDD.
+        /// </summary>
+        public static void ReadDisks(CMachineManager* m, List<string> serials, List<string> types)
+        {
+            foreach (string disk in Directory.GetDirectories("/sys/block").Where(d => Directory.Exists(d + "/device")))
+            {
+                serials.Add(Read(disk + "/serial"));
+                types.Add(Read(disk + "/queue/rotational") == "0" ? "SSD" : "HDD");
+            }
+        }
+
+        /// <summary>
         /// A field of the last /proc/mounts line mounted at "/".
         /// </summary>
         private static string RootMount(int field)
         {
-            string[] fields = File.Exists("/proc/mounts")
-                ? File.ReadLines("/proc/mounts").Select(l => l.Split(' ')).LastOrDefault(f => f.Length > 2 && f[1] == "/")
-                : null;
+            string[] fields = File.ReadLines("/proc/mounts").Select(l => l.Split(' ')).LastOrDefault(f => f.Length > 2 && f[1] == "/");
             return fields?[field] ?? "";
         }
 

@@ -28,23 +28,28 @@ namespace quameVik.CoreFoundation.Tests
             using (ComputerInfor info = new ComputerInfor(log))
             {
                 AssertLogged(log);
-                NetworkInterface adapter = NetworkInterface.GetAllNetworkInterfaces().Single(
-                    n => string.Join(":", n.GetPhysicalAddress().GetAddressBytes().Select(b => b.ToString("X2"))) == info.MacAddress);
-                Assert.Contains(info.IPAddress, adapter.GetIPProperties().UnicastAddresses.Select(a => a.Address.ToString()));
+                Assert.Contains(NetworkInterface.GetAllNetworkInterfaces(), n => n.GetPhysicalAddress().ToString() == info.MacAddress.Replace(":", "")
+                    && n.GetIPProperties().UnicastAddresses.Any(a => a.Address.ToString() == info.IPAddress));
                 Assert.Equal(Environment.OSVersion.VersionString, info.SystemVersion);
                 Assert.Equal(new DriveInfo("/").DriveFormat, info.DiskFileSystem);
                 Assert.NotEmpty(info.cpuid);
+                Assert.Contains(info.SysDiskSerial, info.DiskSerial);
+                Assert.NotEmpty(info.DiskType);
             }
         }
 
         [Fact]
-        public void LogInMissingFolderThrowsAndTheNextReadStillLogs()
+        public void LogInMissingFolderThrowsAndLaterReadsOnManyThreadsStillLog()
         {
             string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "x.log");
             Assert.Throws<DirectoryNotFoundException>(() => new ComputerInfor(missing));
-            string log = NewLog();
-            new ComputerInfor(log).Dispose();
-            AssertLogged(log);
+            System.Threading.ThreadPool.SetMinThreads(4, 4);
+            System.Threading.Tasks.Parallel.For(0, 100, i =>
+            {
+                string log = NewLog();
+                new ComputerInfor(log).Dispose();
+                AssertLogged(log);
+            });
         }
     }
 }
