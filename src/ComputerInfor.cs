@@ -45,32 +45,32 @@ namespace quameVik.CoreFoundation
         public unsafe ComputerInfor(string log_file_name)
         {
             Module1.yp();
-            CMachineManager* intPtr = Module1.yp();
-            Module1.zv(intPtr, log_file_name);
+            CMachineManager* manager = Module1.yp();
+            Module1.zv(manager, log_file_name);
             // Local time on a 24-hour clock. It is logged before the reads and again after them,
             // so the two stamps bracket the whole query.
-            Module1.zx(intPtr, "Begin to get computer information:", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-            Module1.zt(intPtr);
+            Module1.zx(manager, "Begin to get computer information:", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+            Module1.zt(manager);
             // Both lists exist before any read, so DiskSerial and DiskType are non-null unless a
             // caller sets them to null.
             diskSerial = new List<string>();
             diskType = new List<string>();
-            cpuId = Module1.zf(intPtr);
-            ipAddress = Module1.zg(intPtr);
-            macAddress = Module1.zh(intPtr);
-            mainBoardInfor = Module1.zi(intPtr);
-            sysDiskSerial = Module1.zj(intPtr);
-            systemUUID = Module1.zk(intPtr);
-            systemDirectory = Module1.zl(intPtr);
-            systemVersion = Module1.zm(intPtr);
-            bootDisk = Module1.yx(intPtr);
-            diskFileSystem = Module1.yw(intPtr);
-            memoryChip = Module1.yz(intPtr);
-            bios = Module1.yy(intPtr);
-            Module1.ReadDisks(intPtr, diskSerial, diskType);
+            cpuId = Module1.zf(manager);
+            ipAddress = Module1.zg(manager);
+            macAddress = Module1.zh(manager);
+            mainBoardInfor = Module1.zi(manager);
+            sysDiskSerial = Module1.zj(manager);
+            systemUUID = Module1.zk(manager);
+            systemDirectory = Module1.zl(manager);
+            systemVersion = Module1.zm(manager);
+            bootDisk = Module1.yx(manager);
+            diskFileSystem = Module1.yw(manager);
+            memoryChip = Module1.yz(manager);
+            bios = Module1.yy(manager);
+            Module1.ReadDisks(manager, diskSerial, diskType);
             System.DateTime now = System.DateTime.Now;
-            Module1.zx(intPtr, "End to get:", now.ToString("yyyy-MM-dd HH:mm:ss"));
-            Module1.zu(intPtr);
+            Module1.zx(manager, "End to get:", now.ToString("yyyy-MM-dd HH:mm:ss"));
+            Module1.zu(manager);
             Module1.yp();
             Module1.yq();
         }
