@@ -7,7 +7,7 @@ namespace quameVik.CoreFoundation
     /// <summary>
     /// Holds one snapshot of machine details, read in full when the object is built.
     /// </summary>
-    public class ComputerInfor : System.IDisposable
+    public class ComputerInfor : IDisposable
     {
         private string cpuId;
 
@@ -68,8 +68,7 @@ namespace quameVik.CoreFoundation
             memoryChip = Module1.yz(manager);
             bios = Module1.yy(manager);
             Module1.ReadDisks(manager, diskSerial, diskType);
-            System.DateTime now = System.DateTime.Now;
-            Module1.zx(manager, "End to get:", now.ToString("yyyy-MM-dd HH:mm:ss"));
+            Module1.zx(manager, "End to get:", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             Module1.zu(manager);
             Module1.yp();
             Module1.yq();
