@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.ExceptionServices;
 
 namespace quameVik.CoreFoundation
 {
@@ -207,7 +206,6 @@ namespace quameVik.CoreFoundation
         /// The base version releases nothing, so Dispose() does nothing beyond suppressing
         /// finalization.
         /// </summary>
-        [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
         {
         }
