@@ -43,7 +43,6 @@ namespace quameVik.CoreFoundation
         /// </summary>
         public unsafe ComputerInfor(string log_file_name)
         {
-            Module1.yp();
             CMachineManager* manager = Module1.yp();
             Module1.zv(manager, log_file_name);
             // Local time on a 24-hour clock. It is logged before the reads and again after them,
@@ -69,7 +68,6 @@ namespace quameVik.CoreFoundation
             Module1.ReadDisks(manager, diskSerial, diskType);
             Module1.zx(manager, "End to get:", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             Module1.zu(manager);
-            Module1.yp();
             Module1.yq();
         }
 
